@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Windows.Forms;
+using System.Drawing.Imaging;
+using MyKadNetSDK.Properties;
+using System.Net.Sockets;
+using System.Net.NetworkInformation;
+using System.Diagnostics;
+using System.Threading;
+
+namespace MyKadNetSDK
+{
+    public partial class MainDialog : System.Windows.Forms.Form
+    {
+        #region Variable Declaration
+        private static Thread thd_Start_Matching = null;
+        public delegate void DelegateStatusControl(string statusCode);
+        public static System.Windows.Forms.Timer tmrpbFP = new System.Windows.Forms.Timer();
+        public static System.Windows.Forms.Timer tmrpbFPImg = new System.Windows.Forms.Timer();
+        public static System.Windows.Forms.Timer tmrLiveTime = new System.Windows.Forms.Timer();
+
+        public bool verify;
+        public int result;
+        public bool initialized;
+        #endregion
+
+        public MainDialog()
+        {
+            InitializeComponent();
+        }
+        #region SDK Functions
+        public static void EnumerateReaders()
+        {
+            Debug.WriteLine("EnumerateReaders()");
+            int hContext = 0, neededLength = 0, retCode;
+            string szReaderList = string.Empty;
+            uint readerLen = 0;
+
+            byte[] ReaderList = new byte[152];
+            StringBuilder readers = new StringBuilder();
+            char[] rirder_to_char_array = new char[500];
+
+            string find_reader = null;
+            string[] getStr = new string[50];
+
+            try
+            {
+                //Establish Context
+                retCode = DeclareWinSCard.SCardEstablishContext((uint)DeclareWinSCard.SCARD_SCOPE.SCARD_SCOPE_SYSTEM, 0, 0, ref hContext);
+
+                if (retCode == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
+                {
+                    retCode = DeclareWinSCard.SCardListReadersA(hContext, null, ReaderList, out readerLen);
+
+                    if (retCode == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
+                    {
+                        byte[] szReaderList2 = new byte[readerLen];
+                        retCode = DeclareWinSCard.SCardListReadersA(hContext, null, szReaderList2, out readerLen);
+
+                        if (retCode == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
+                        {
+                            for (int i = 0; i < readerLen; ++i)
+                                find_reader = find_reader + Convert.ToChar(szReaderList2[i]);
+
+                            getStr = find_reader.Split('\0');
+
+                            for (int i = 0; i < getStr.Length; ++i)
+                                readerList.Add(getStr[i]);
+                        }
+                    }
+                    Debug.WriteLine("Available readers are List ");
+                    foreach (string list in readerList)
+                    {
+                        Debug.WriteLine(list);
+                    }
+                }
+                else
+                {
+                    Debug.WriteLine("IdentifySmartCardReader(): Error SCARD_S_SUCCESS" + SDK_ReturnCode.ReaderStatus(retCode));
+                }
+            }
+            catch (Exception e)
+            {
+                throw new Exception(e.Message, e.InnerException);
+            }
+        }
+        #endregion
+    }
+}
