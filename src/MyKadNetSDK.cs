@@ -8,7 +8,7 @@ using System.Windows.Forms;
 
 namespace MyKadNetSDK
 {
-    public class MainDialog : Form
+    public partial class MainDialog : Form
     {
         public delegate void SetValueDelegate(object obj, object val, object[] index);
         public delegate object GetValueDelegate(object obj, object[] index);
@@ -696,12 +696,5 @@ namespace MyKadNetSDK
     #endregion
 
     #region " For System Check "
-    class DeclareWinSCard
-    {
-        [DllImport("WinScard.dll")]
-        public static extern int SCardEstablishContext(uint dwScope, int nNotUsed1, int nNotUsed2, ref int phContext);
-        [DllImport("winscard.dll")]
-        public static extern int SCardListReaders(int hContext, string mszGroups, byte[] mszReaders, out uint pcchReaders);
-    }
     #endregion
 }

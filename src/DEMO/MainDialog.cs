@@ -12,4 +12,8 @@ namespace MyKadNetSDK
         public static internalResult iResult;
 
     }
+
+    public class internalResult
+    {
+    }
 }

@@ -20,15 +20,9 @@ namespace MyKadNetSDK
         public static System.Windows.Forms.Timer tmrpbFPImg = new System.Windows.Forms.Timer();
         public static System.Windows.Forms.Timer tmrLiveTime = new System.Windows.Forms.Timer();
 
-        public bool verify;
-        public int result;
         public bool initialized;
         #endregion
 
-        public MainDialog()
-        {
-            InitializeComponent();
-        }
         #region SDK Functions
         public static void EnumerateReaders()
         {

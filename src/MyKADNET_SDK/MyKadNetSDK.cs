@@ -302,7 +302,7 @@ namespace MyKadNetSDK
 
         public int Read_JPN(ref MyKadJPNInfo myKad)
         {
-            int intErrCode = (int)BusinessError.ERROR_SUCCESS;
+            int intErrCode = ErrorCode.SDK_SUCCESS;
             StringBuilder sbErrMsg = new StringBuilder();
 
             byte[] inArgs = new byte[4000];
@@ -314,7 +314,7 @@ namespace MyKadNetSDK
                 rc = Declaration.OpenReader();
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_OPEN_READER);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_OPEN_READER_FAIL);
                 }
 
                 // Check for connected readers
@@ -322,7 +322,7 @@ namespace MyKadNetSDK
                 EnumerateReaders();
                 if (readerList.Count == 0)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_NOREADER);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_NO_READER_FOUND);
                 }
 
                 // detect if iris is found
@@ -347,15 +347,15 @@ namespace MyKadNetSDK
 
                 if (!isIris)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_NOIRISREADER);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_MANUFACTURER_NOT_SUPPORTED);
                 }
                 if (isBioReader && isSCR18U)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_BOTHREADERFOUND);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_MULTIPLE_TYPE_DEVICE);
                 }
                 if (!isBioReader && !isSCR18U)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_NOREADERFOUND);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_DEVICE_NOT_SUPPORTED);
                 }
                 
                 string strCardReader = "";
@@ -381,7 +381,7 @@ namespace MyKadNetSDK
                 }
                 if (strCardReader.Length == 0)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_NOREADER);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_NO_READER_FOUND);
                 }
 
                 string strIrisReader = strCardReader.Replace("IRIS ", "");
@@ -390,18 +390,18 @@ namespace MyKadNetSDK
                 rc = Declaration.SelectDevice(strIrisReader, strIrisReader.Length);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_SELECTDEVICE);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_DEVICE_SELECTION_FAIL);
                 }
                 // Check for card insertion
                 rc = Declaration.CardDetect(ref iStatus);
                 if ((rc != (int)CT_ERROR.CT_OK) || (iStatus == 0) || (iStatus == 3))
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_NOMYKAD);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_CARD_DETECTION_FAIL);
                 }
                 rc = Declaration.CardConnectA();
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_CONNECTCARD);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_CARD_CONNECTION_FAIL);
                 }
 
                 //using bio reader
@@ -410,21 +410,21 @@ namespace MyKadNetSDK
                     rc = Declaration.SelectPTS(19);
                     if (rc != (int)CT_ERROR.IAL_OK)
                     {
-                        throw new Declaration.BusinessException((int)BusinessError.ERR_SELECTPTS);
+                        throw new Declaration.BusinessException(ErrorCode.SDK_SPEED_SELECTION_FAIL);
                     }
                 }
 
                 rc = Declaration.SelJPNApplication();
                 if (rc != (int)CT_ERROR.CT_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_SELECTAPP);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_JPN_SELECTION_FAIL);
                 }
 
                 inArgs = new byte[150];
                 rc = Declaration.JPN_OrgName(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_ORGNAME);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_ORIGINAL_NAME_FAIL);
                 }
                 myKad.JPN_OrgName = Encoding.ASCII.GetString(inArgs); ;
 
@@ -432,7 +432,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_GMPCName(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_GMPCNAME);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_GMPC_NAME_FAIL);
                 }
                 myKad.JPN_GMPCName = Encoding.ASCII.GetString(inArgs);
 
@@ -440,7 +440,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_KPTName(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_KPTNAME);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_KPT_NAME_FAIL);
                 }
                 myKad.JPN_KPTName = Encoding.ASCII.GetString(inArgs);
 
@@ -448,7 +448,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_IDNum(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_IDNUM);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_NEW_IC_FAIL);
                 }
                 myKad.JPN_IDNum = Encoding.ASCII.GetString(inArgs);
                 holdReadInfo.JPN_IDNum = Encoding.ASCII.GetString(inArgs);
@@ -457,7 +457,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_Gender(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_GENDER);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_GENDER_FAIL);
                 }
                 myKad.JPN_Gender = Encoding.ASCII.GetString(inArgs);
 
@@ -465,7 +465,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_OldIDNum(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_OLDIDNUM);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_OLD_IC_FAIL);
                 }
                 myKad.JPN_OldIDNum = Encoding.ASCII.GetString(inArgs);
 
@@ -473,7 +473,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_BirthDate(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_BIRTHDATE);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_BIRTH_DATE_FAIL);
                 }
                 string strBirthDate;
                 try
@@ -495,7 +495,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_BirthPlace(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_BIRTHPLACE);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_BIRTH_PLACE_FAIL);
                 }
                 myKad.JPN_BirthPlace = Encoding.ASCII.GetString(inArgs);
 
@@ -503,7 +503,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_DateIssued(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_DATEISSUED);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_ISSUE_DATE_FAIL);
                 }
                 string strDateIssued;
                 try
@@ -525,7 +525,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_Citizenship(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_CITIZENSHIP);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_CITIZENSHIP_FAIL);
                 }
                 myKad.JPN_Citizenship = Encoding.ASCII.GetString(inArgs);
 
@@ -533,7 +533,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_Race(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_RACE);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_RACE_FAIL);
                 }
                 myKad.JPN_Race = Encoding.ASCII.GetString(inArgs);
 
@@ -541,7 +541,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_Religion(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_RELIGION);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_RELIGION_FAIL);
                 }
                 myKad.JPN_Religion = Encoding.ASCII.GetString(inArgs);
 
@@ -549,7 +549,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_EastMsian(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_EASTMSIAN);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_EAST_MALAYSIAN_FAIL);
                 }
                 myKad.JPN_EastMalaysian = Encoding.ASCII.GetString(inArgs);
 
@@ -557,7 +557,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_RJ(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_RJ);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_REKOD_JENAYAH_FAIL);
                 }
                 myKad.JPN_RJ = Encoding.ASCII.GetString(inArgs);
 
@@ -565,7 +565,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_KT(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_KT);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_KEDIAMAN_TERHAD_FAIL);
                 }
                 myKad.JPN_KT = Encoding.ASCII.GetString(inArgs);
 
@@ -573,7 +573,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_OtherID(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_OTHERID);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_OTHER_ID_FAIL);
                 }
                 myKad.JPN_OtherID = Encoding.ASCII.GetString(inArgs);
 
@@ -581,7 +581,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_Category(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_CATEGORY);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_CATEGORY_FAIL);
                 }
                 myKad.JPN_Category = Encoding.ASCII.GetString(inArgs);
 
@@ -589,7 +589,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_CardVer(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_CARDVER);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_CARD_VERSION_FAIL);
                 }
                 myKad.JPN_CardVer = inArgs[0].ToString("X2");
 
@@ -597,7 +597,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_GreenCardExpiry(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_GREENCARDEXPIRY);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_GCARD_EXPIRY_FAIL);
                 }
                 string strGreenCardExpiry;
                 try
@@ -619,7 +619,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_GreenCardNationality(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_GREENCARDNATIONALITY);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_GCARD_NATIONALITY_FAIL);
                 }
                 myKad.JPN_GreenCardNationality = Encoding.ASCII.GetString(inArgs);
 
@@ -627,7 +627,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_HandCode(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_HANDCODE);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_HANDCODE_FAIL);
                 }
                 myKad.JPN_HandCode = Encoding.ASCII.GetString(inArgs);
 
@@ -635,7 +635,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_Photo(myKad.JPN_Photo);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_PHOTO);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_PHOTO_FAIL);
                 }
 
                 myKad.JPN_Thumb1 = new byte[598];
@@ -646,14 +646,14 @@ namespace MyKadNetSDK
                 thumb2 = Declaration.JPN_Thumb2(myKad.JPN_Thumb2);
                 if ((thumb1 != (int)CT_ERROR.IAL_OK) && (thumb2 != (int)CT_ERROR.IAL_OK))
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_THUMB);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_THUMBPRINT_FAIL);
                 }
 
                 inArgs = new byte[30];
                 rc = Declaration.JPN_Address1(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_ADDRESS1);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_ADDRESS_1_FAIL);
                 }
                 myKad.JPN_Address1 = Encoding.ASCII.GetString(inArgs);
 
@@ -661,7 +661,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_Address2(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_ADDRESS2);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_ADDRESS_2_FAIL);
                 }
                 myKad.JPN_Address2 = Encoding.ASCII.GetString(inArgs);
 
@@ -669,7 +669,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_Address3(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_ADDRESS3);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_ADDRESS_3_FAIL);
                 }
                 myKad.JPN_Address3 = Encoding.ASCII.GetString(inArgs);
 
@@ -677,7 +677,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_City(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_CITY);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_CITY_FAIL);
                 }
                 myKad.JPN_City = Encoding.ASCII.GetString(inArgs);
 
@@ -685,7 +685,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_Postcode(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_POSTCODE);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_POSTCODE_FAIL);
                 }
                 string strPostcode = "";
                 tmp = inArgs;
@@ -699,7 +699,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_State(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_STATE);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_STATE_FAIL);
                 }
                 myKad.JPN_State = Encoding.ASCII.GetString(inArgs);
 
@@ -707,7 +707,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_SocsoNum(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_SOCSONUM);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_SOCSO_NUMBER_FAIL);
                 }
                 myKad.JPN_SocsoNum = Encoding.ASCII.GetString(inArgs);
 
@@ -715,7 +715,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_Locality(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_LOCALITY);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_LOCALITY_FAIL);
                 }
                 myKad.JPN_Locality = Encoding.ASCII.GetString(inArgs);
 
@@ -723,7 +723,7 @@ namespace MyKadNetSDK
                 rc = Declaration.JPN_RegDate(inArgs);
                 if (rc != (int)CT_ERROR.IAL_OK)
                 {
-                    throw new Declaration.BusinessException((int)BusinessError.ERR_REGDATE);
+                    throw new Declaration.BusinessException(ErrorCode.SDK_READ_REGISTRASTION_DATE_FAIL);
                 }
                 string strRegDate;
                 try
@@ -779,12 +779,12 @@ namespace MyKadNetSDK
 
             try
             {
-                if (DeclareWinSCard.SCardEstablishContext((uint)CardGen.SCARD_SCOPE_USER, 0, 0, ref context) == (int)CardGen.SCARD_S_SUCCESS)
+                if (DeclareWinSCard.SCardEstablishContext((uint)DeclareWinSCard.SCARD_SCOPE.SCARD_SCOPE_USER, 0, 0, ref context) == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
                 {
-                    if (DeclareWinSCard.SCardListReaders(context, null, readersArray, out nrOfBytes) == (int)CardGen.SCARD_S_SUCCESS)
+                    if (DeclareWinSCard.SCardListReaders(context, null, readersArray, out nrOfBytes) == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
                     {
                         byte[] vReaders = new byte[nrOfBytes];
-                        if (DeclareWinSCard.SCardListReaders(context, null, vReaders, out nrOfBytes) == (int)CardGen.SCARD_S_SUCCESS)
+                        if (DeclareWinSCard.SCardListReaders(context, null, vReaders, out nrOfBytes) == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
                         {
                             for (int i = 0; i < nrOfBytes; i++)
                             {
