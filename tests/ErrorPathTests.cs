@@ -1,0 +1,64 @@
+using MyKadNetSDK;
+using Xunit;
+
+namespace MyKadNetSDK.Tests
+{
+    // The error paths that the jobs rest on.
+    public class ErrorPathTests
+    {
+        readonly Devices devices = new Devices();
+
+        [Theory]
+        [InlineData(ErrorCode.SDK_NO_READER_FOUND)]
+        [InlineData(ErrorCode.SDK_MANUFACTURER_NOT_SUPPORTED, "ACS ACR38U 0")]
+        [InlineData(ErrorCode.SDK_MULTIPLE_TYPE_DEVICE, "IRIS BCR200DTP CT01 2", "IRIS SCR18U 0")]
+        [InlineData(ErrorCode.SDK_DEVICE_NOT_SUPPORTED, "IRIS CR200 0")]
+        public void ReadJPN_RefusesReadersItCannotUse(int expected, params string[] readers)
+        {
+            devices.Readers(readers);
+
+            Devices.ReadCard(expected);
+        }
+
+        [Fact]
+        public void ReadJPN_FailsWithoutACardOrAField()
+        {
+            devices.Remove("card");
+            Devices.ReadCard(ErrorCode.SDK_CARD_DETECTION_FAIL);
+
+            devices.Card.Remove("Religion");
+            devices.InsertCard();
+            Devices.ReadCard(ErrorCode.SDK_READ_RELIGION_FAIL);
+        }
+
+        [Fact]
+        public void Verify_RefusesAnotherCardWithoutOpeningTheDialog()
+        {
+            Devices.ReadCard();
+            devices.Card["IDNum"] = "900101015555";
+            devices.InsertCard();
+            int result = 0;
+
+            Assert.Empty(Devices.ClosingDialogs(() => result = new GetVerification().VerifyFromReadCard()));
+            Assert.Equal(ErrorCode.SDK_VERIFICATION_DIFFERENT, result);
+        }
+
+        [Fact]
+        public void Verify_RefusesAReaderWithoutFingerprints()
+        {
+            Devices.ReadCard();
+            devices.Readers("IRIS SCR18U 0");
+
+            Assert.Equal(ErrorCode.SDK_DEVICE_NO_BIOMETRIC, new GetVerification().VerifyFromReadCard());
+        }
+
+        [Fact]
+        public void ScanMode_FailsWithNoFingerOnTheSensor()
+        {
+            devices.Remove("finger");
+            MainDialog dialog = new MainDialog { verify = false, BINpath = System.IO.Path.Combine(devices.Folder, "thumb.bin") };
+
+            Assert.Equal(new[] { "FAIL" }, Devices.ClosingDialogs(() => dialog.ShowDialog()));
+        }
+    }
+}
