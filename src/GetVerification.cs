@@ -598,7 +598,7 @@ namespace MyKadNetSDK
 
                 if (retCode == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
                 {
-                    retCode = DeclareWinSCard.SCardListReaders(hContext, null, ReaderList, out readerLen);
+                    retCode = DeclareWinSCard.SCardListReaders(hContext, null, null, out readerLen);
 
                     if (retCode == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
                     {
@@ -616,6 +616,7 @@ namespace MyKadNetSDK
                                 readerList.Add(getStr[i]);
                         }
                     }
+                    DeclareWinSCard.SCardReleaseContext(hContext);
                 }
             }
             catch (Exception e)

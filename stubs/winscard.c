@@ -1,22 +1,37 @@
 /* Stand-in for PC/SC (winscard.dll): the attached readers are the lines of the
-   device folder's file "readers". */
+   device folder's file "readers". Like the smart card service, it holds at most
+   MAX_CONTEXTS contexts at once for a program. */
 #include "devices.h"
 
 #define SCARD_S_SUCCESS 0
+#define SCARD_E_INSUFFICIENT_BUFFER 0x80100008
+#define SCARD_E_NO_MEMORY 0x80100006
 #define SCARD_E_NO_READERS_AVAILABLE 0x8010002E
+#define MAX_CONTEXTS 16
+
+static int contexts = 0;
 
 int SCardEstablishContext(unsigned int scope, int notUsed1, int notUsed2, int *context)
 {
-    *context = 1;
+    if (contexts == MAX_CONTEXTS)
+        return SCARD_E_NO_MEMORY;
+    *context = ++contexts;
     return SCARD_S_SUCCESS;
 }
 
-/* The readers as a NUL-separated, double-NUL-ended list; filled when *length is large enough. */
+int SCardReleaseContext(int context)
+{
+    contexts--;
+    return SCARD_S_SUCCESS;
+}
+
+/* The readers as a NUL-separated, double-NUL-ended list: with no buffer, only its
+   length; else filled when *length is large enough. */
 int SCardListReadersA(int context, const char *groups, unsigned char *readers, unsigned int *length)
 {
     char names[MAX_READERS][READER_NAME];
     char list[MAX_READERS * READER_NAME + 1];
-    unsigned int needed = 0;
+    unsigned int needed = 0, given = *length;
     int count = device_readers(names), i;
 
     if (count == 0)
@@ -27,8 +42,11 @@ int SCardListReadersA(int context, const char *groups, unsigned char *readers, u
         needed += strlen(names[i]) + 1;
     }
     list[needed++] = '\0';
-    if (readers != NULL && *length >= needed)
-        memcpy(readers, list, needed);
     *length = needed;
+    if (readers == NULL)
+        return SCARD_S_SUCCESS;
+    if (given < needed)
+        return SCARD_E_INSUFFICIENT_BUFFER;
+    memcpy(readers, list, needed);
     return SCARD_S_SUCCESS;
 }

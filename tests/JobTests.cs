@@ -15,6 +15,7 @@ namespace MyKadNetSDK.Tests
         public void IsFPBioSupported_TellsWhetherTheReadersDoFingerprints()
         {
             Assert.Equal(0, new GetMyKadInfo().isFPBioSupported());
+            Assert.All(Enumerable.Range(0, 20), call => Assert.Equal(0, new GetMyKadInfo().isFPBioSupported()));
 
             devices.Readers("IRIS SCR18U 0");
             Assert.Equal(1, new GetMyKadInfo().isFPBioSupported());

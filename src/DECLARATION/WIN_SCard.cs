@@ -107,6 +107,9 @@ namespace MyKadNetSDK
         public static extern int SCardEstablishContext(uint dwScope, int notused1, int notused2, ref int phContext);
 
         [DllImport("winscard.dll")]
+        public static extern int SCardReleaseContext(int hContext);
+
+        [DllImport("winscard.dll")]
         public static extern int SCardConnectA(int hContext, string cReaderName, SCARD_SHARE dwShareMode,
                                             SCARD_PROTOCOL dwPrefProtocol, ref int phCard, ref SCARD_PROTOCOL pdwActiveProtocol);
 
@@ -114,7 +117,8 @@ namespace MyKadNetSDK
         public static extern int SCardDisconnect(int hCard, SCARD_DISPOSITION dwDisposition);
 
         [DllImport("winscard.dll")]
-        public static extern int SCardStatus(int hCard, ref string readerName, uint dwNameLength, ref SCARD_STATE pdwState);
+        public static extern int SCardStatus(int hCard, ref string readerName, ref uint dwNameLength, ref SCARD_STATE pdwState,
+                                            ref SCARD_PROTOCOL pdwProtocol, byte[] pbAtr, ref uint pcbAtrLen);
 
 
         [DllImport("winscard.dll")]

@@ -45,7 +45,7 @@ namespace MyKadNetSDK
 
                 if (retCode == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
                 {
-                    retCode = DeclareWinSCard.SCardListReadersA(hContext, null, ReaderList, out readerLen);
+                    retCode = DeclareWinSCard.SCardListReadersA(hContext, null, null, out readerLen);
 
                     if (retCode == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
                     {
@@ -68,6 +68,7 @@ namespace MyKadNetSDK
                     {
                         Debug.WriteLine(list);
                     }
+                    DeclareWinSCard.SCardReleaseContext(hContext);
                 }
                 else
                 {

@@ -781,7 +781,7 @@ namespace MyKadNetSDK
             {
                 if (DeclareWinSCard.SCardEstablishContext((uint)DeclareWinSCard.SCARD_SCOPE.SCARD_SCOPE_USER, 0, 0, ref context) == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
                 {
-                    if (DeclareWinSCard.SCardListReaders(context, null, readersArray, out nrOfBytes) == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
+                    if (DeclareWinSCard.SCardListReaders(context, null, null, out nrOfBytes) == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
                     {
                         byte[] vReaders = new byte[nrOfBytes];
                         if (DeclareWinSCard.SCardListReaders(context, null, vReaders, out nrOfBytes) == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
@@ -797,6 +797,7 @@ namespace MyKadNetSDK
                             }
                         }
                     }
+                    DeclareWinSCard.SCardReleaseContext(context);
                 }
             }
             catch (Exception ex)
