@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace MyKadNetSDK
@@ -290,7 +291,11 @@ namespace MyKadNetSDK
 
                     int iFlag = 0;
 
-                    iReturn = Declaration.CBM_MorphoEnroll(pThumbTmp, ref iFlag);
+                    // Capture on a thread of its own, so that tmrLive can cancel it
+                    thd_Start_Matching = new Thread(delegate () { iReturn = Declaration.CBM_MorphoEnroll(pThumbTmp, ref iFlag); });
+                    thd_Start_Matching.Start();
+                    while (!thd_Start_Matching.Join(50))
+                        Application.DoEvents();
 
                     if (iReturn == 0)
                     {
@@ -397,7 +402,11 @@ namespace MyKadNetSDK
                         throw new Declaration.BusinessException(46);
                     }
 
-                    bioResult = Declaration.CBM_MorphoVerify(tempLFinger, 512, tempRFinger, 512);
+                    // Capture on a thread of its own, so that tmrLive can cancel it
+                    thd_Start_Matching = new Thread(delegate () { bioResult = Declaration.CBM_MorphoVerify(tempLFinger, 512, tempRFinger, 512); });
+                    thd_Start_Matching.Start();
+                    while (!thd_Start_Matching.Join(50))
+                        Application.DoEvents();
                     if (bioResult == 0)
                     {
                         result = 0;

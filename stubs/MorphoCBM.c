@@ -1,10 +1,15 @@
 /* Stand-in for the Morpho fingerprint library (Dlls\MorphoCBM.dll): its readers
    are the lines of the device folder's file "readers", and the thumb on the
-   sensor is the template in hex digits of its file "finger"; no file, no finger. */
+   sensor is the template in hex digits of its file "finger"; no file, no finger.
+   A verify or enroll waits for the finger, as the device does, until one is
+   there, another call cancels it, or WAIT_LIMIT_MS pass. */
+#include <unistd.h>
 #include "devices.h"
 
 #define TEMPLATE_SIZE 512
 #define IMAGE_SIDE 64
+#define WAIT_STEP_MS 50
+#define WAIT_LIMIT_MS 30000
 
 typedef struct { char cRdrName[READER_NAME]; int iNbrRdr; } CBM_RdrName;
 typedef struct { int bViewer; int iTemplateType; } CBM_Property;
@@ -14,15 +19,36 @@ static CBM_Property property;
 static CBM_DlgItem dialog;
 static unsigned char captured[TEMPLATE_SIZE];
 static int capturedLength = 0;
+static volatile int waiting = 0, cancelled = 0;
 
 /* Reads the finger on the sensor; returns its template's length, 0 for none. */
-static int capture(void)
+static int read_finger(void)
 {
     char *finger = device_file("finger");
 
     capturedLength = finger == NULL ? 0 : hex_bytes(finger, captured, TEMPLATE_SIZE);
     free(finger);
     return capturedLength;
+}
+
+/* Waits for a finger on the sensor; returns its template's length, 0 for none. */
+static int capture(void)
+{
+    int waited;
+
+    cancelled = 0;
+    waiting = 1;
+    for (waited = 0; read_finger() == 0 && !cancelled && waited < WAIT_LIMIT_MS; waited += WAIT_STEP_MS)
+        usleep(WAIT_STEP_MS * 1000);
+    waiting = 0;
+    return capturedLength;
+}
+
+/* Cancels the capture that waits, if any. */
+static int cancel(void)
+{
+    cancelled = 1;
+    return 1;
 }
 
 /* Whether the captured template equals THUMB over LENGTH bytes. */
@@ -86,6 +112,8 @@ int CBM_SetDialog(const CBM_DlgItem *dlgItem)
 
 int CBM_MorphoVerify(const unsigned char *leftThumb, int leftLength, const unsigned char *rightThumb, int rightLength)
 {
+    if (waiting)
+        return cancel();
     if (capture() == 0)
         return 1;
     return matches(leftThumb, leftLength) || matches(rightThumb, rightLength) ? 0 : 1;
@@ -94,7 +122,9 @@ int CBM_MorphoVerify(const unsigned char *leftThumb, int leftLength, const unsig
 /* Copies the finger's template into THUMB; a flag of 1 cancels. */
 int CBM_MorphoEnroll(unsigned char *thumb, int *flag)
 {
-    if (*flag == 1 || capture() == 0)
+    if (*flag == 1 || waiting)
+        return cancel();
+    if (capture() == 0)
         return 1;
     memcpy(thumb, captured, capturedLength);
     return 0;

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using MyKadNetSDK;
 using Xunit;
 
@@ -53,12 +54,19 @@ namespace MyKadNetSDK.Tests
         }
 
         [Fact]
-        public void ScanMode_FailsWithNoFingerOnTheSensor()
+        public void ScanAndVerify_GiveUpAfterTheLiveTimeWithNoFingerOnTheSensor()
         {
+            Devices.ReadCard();
             devices.Remove("finger");
+            MyKadNetSDK.Properties.Settings.Default.tmrLiveTime = 500;
             MainDialog dialog = new MainDialog { verify = false, BINpath = System.IO.Path.Combine(devices.Folder, "thumb.bin") };
+            Stopwatch watch = Stopwatch.StartNew();
+            int result = 0;
 
             Assert.Equal(new[] { "FAIL" }, Devices.ClosingDialogs(() => dialog.ShowDialog()));
+            Assert.Equal(new[] { "NOT MATCH" }, Devices.ClosingDialogs(() => result = new GetVerification().VerifyFromReadCard()));
+            Assert.Equal(ErrorCode.SDK_VERIFICATION_FAIL, result);
+            Assert.InRange(watch.ElapsedMilliseconds, 1000, 10000);
         }
     }
 }
