@@ -463,10 +463,10 @@ namespace MyKadNetSDK
                 ms = null;
                 rVal = true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 rVal = false;
-                throw new Exception(ex.Message, ex.InnerException);
+                throw new Declaration.BusinessException(47);
 
             }
             return rVal;
@@ -490,10 +490,10 @@ namespace MyKadNetSDK
                 fs.Close();                
                 rVal = true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 rVal = false;
-                throw new Exception(ex.Message, ex.InnerException);
+                throw new Declaration.BusinessException(-1);
 
             }
             return rVal;

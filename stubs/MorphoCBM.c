@@ -2,7 +2,7 @@
    are the lines of the device folder's file "readers", and the thumb on the
    sensor is the template in hex digits of its file "finger"; no file, no finger.
    A verify or enroll waits for the finger, as the device does, until one is
-   there, another call cancels it, or WAIT_LIMIT_MS pass. */
+   there, the dialog cancels it, or WAIT_LIMIT_MS pass. */
 #include <unistd.h>
 #include "devices.h"
 
@@ -19,7 +19,7 @@ static CBM_Property property;
 static CBM_DlgItem dialog;
 static unsigned char captured[TEMPLATE_SIZE];
 static int capturedLength = 0;
-static volatile int waiting = 0, cancelled = 0;
+static volatile int cancelled = 0;
 
 /* Reads the finger on the sensor; returns its template's length, 0 for none. */
 static int read_finger(void)
@@ -37,14 +37,12 @@ static int capture(void)
     int waited;
 
     cancelled = 0;
-    waiting = 1;
     for (waited = 0; read_finger() == 0 && !cancelled && waited < WAIT_LIMIT_MS; waited += WAIT_STEP_MS)
         usleep(WAIT_STEP_MS * 1000);
-    waiting = 0;
     return capturedLength;
 }
 
-/* Cancels the capture that waits, if any. */
+/* Cancels the capture that waits, if any: the dialog's verify of 1-byte templates, or enroll with flag 1. */
 static int cancel(void)
 {
     cancelled = 1;
@@ -112,7 +110,7 @@ int CBM_SetDialog(const CBM_DlgItem *dlgItem)
 
 int CBM_MorphoVerify(const unsigned char *leftThumb, int leftLength, const unsigned char *rightThumb, int rightLength)
 {
-    if (waiting)
+    if (leftLength == 1 && rightLength == 1)
         return cancel();
     if (capture() == 0)
         return 1;
@@ -122,7 +120,7 @@ int CBM_MorphoVerify(const unsigned char *leftThumb, int leftLength, const unsig
 /* Copies the finger's template into THUMB; a flag of 1 cancels. */
 int CBM_MorphoEnroll(unsigned char *thumb, int *flag)
 {
-    if (*flag == 1 || waiting)
+    if (*flag == 1)
         return cancel();
     if (capture() == 0)
         return 1;

@@ -67,15 +67,15 @@ namespace MyKadNetSDK.Tests
             return myKad;
         }
 
-        // Runs CALL and closes each MainDialog it opens once it shows its status; returns the statuses.
+        // Runs CALL and closes each MainDialog it opens once it shows its status or an error result; returns the statuses.
         public static List<string> ClosingDialogs(Action call)
         {
             List<string> statuses = new List<string>();
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += delegate
             {
-                Form dialog = Application.OpenForms.OfType<MainDialog>().FirstOrDefault();
-                if (dialog != null && dialog.Controls["txtStatus"].Text.Length > 0)
+                MainDialog dialog = Application.OpenForms.OfType<MainDialog>().LastOrDefault();
+                if (dialog != null && (dialog.Controls["txtStatus"].Text.Length > 0 || dialog.result != 0))
                 {
                     statuses.Add(dialog.Controls["txtStatus"].Text);
                     dialog.Close();

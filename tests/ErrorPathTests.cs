@@ -54,6 +54,21 @@ namespace MyKadNetSDK.Tests
         }
 
         [Fact]
+        public void ScanAndVerify_FailAndFreeTheReaderWhenTheirFileCannotBeWritten()
+        {
+            string notAFolder = System.IO.Path.Combine(devices.Folder, "card");
+            Devices.ReadCard();
+            MainDialog dialog = new MainDialog { verify = false, BINpath = System.IO.Path.Combine(notAFolder, "thumb.bin") };
+            int result = 0;
+
+            Assert.Equal(new[] { "" }, Devices.ClosingDialogs(() => dialog.ShowDialog()));
+            Assert.Equal(ErrorCode.SDK_VERIFICATION_FAIL, dialog.result);
+            Assert.True(dialog.Controls["btnVerify"].Enabled);
+            Assert.Equal(new[] { "" }, Devices.ClosingDialogs(() => result = new GetVerification().VerifyFromReadCard(System.IO.Path.Combine(notAFolder, "thumb.bmp"))));
+            Assert.Equal(ErrorCode.SDK_GET_BMP_FAIL, result);
+        }
+
+        [Fact]
         public void ScanAndVerify_GiveUpAfterTheLiveTimeWithNoFingerOnTheSensor()
         {
             Devices.ReadCard();
