@@ -54,7 +54,7 @@ namespace MyKadNetSDK.Tests
         }
 
         [Fact]
-        public void ScanAndVerify_FailAndFreeTheReaderWhenTheirFileCannotBeWritten()
+        public void ScanAndVerify_FailWithTheirCodeAndEnableTheButtonWhenTheirFileCannotBeWritten()
         {
             string notAFolder = System.IO.Path.Combine(devices.Folder, "card");
             Devices.ReadCard();
