@@ -17,7 +17,7 @@ namespace MyKadNetSDK
             //ErrorCode return
             int SDK_Error_Code = ErrorCode.SDK_SUCCESS;
 
-            int removePTS = 0;
+            int iStatus = 0;
             int returnCode = 0;
             try
             {
@@ -36,54 +36,54 @@ namespace MyKadNetSDK
                     throw new Declaration.BusinessException(ErrorCode.SDK_NO_READER_FOUND);
                 }
 
-                bool SDK_read_className = false;
-                bool SDK_read_of_Combie_Category = false;
-                bool SDK_read_of_Seprate_Siemens_Category = false;
+                bool isIris = false;
+                bool isBioReader = false;
+                bool isSCR18U = false;
 
-                foreach (string list in readerList)
+                foreach (string reader in readerList)
                 {
-                    if (list.Contains("BCR200DTP"))
-                        SDK_read_of_Combie_Category = true;
-                    if (list.Contains("SCR18U"))
-                        SDK_read_of_Seprate_Siemens_Category = true;
+                    if (reader.Contains("BCR200DTP"))
+                        isBioReader = true;
+                    if (reader.Contains("SCR18U"))
+                        isSCR18U = true;
 
                     //check available list have IRIS device or not
-                    if (list.Contains("IRIS"))
-                        SDK_read_className = true;
+                    if (reader.Contains("IRIS"))
+                        isIris = true;
                 }
 
                 //No biometric available throw error message
-                if (!SDK_read_className)
+                if (!isIris)
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_MANUFACTURER_NOT_SUPPORTED);
                 }
 
                 //Contain both different type biometric device in list throw error message
-                if (SDK_read_of_Combie_Category && SDK_read_of_Seprate_Siemens_Category)
+                if (isBioReader && isSCR18U)
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_MULTIPLE_TYPE_DEVICE);
                 }
 
                 //Device not supported
-                if (!SDK_read_of_Combie_Category && !SDK_read_of_Seprate_Siemens_Category)
+                if (!isBioReader && !isSCR18U)
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_DEVICE_NOT_SUPPORTED);
                 }
 
                 string readerName = "";
-                if (SDK_read_of_Combie_Category)
+                if (isBioReader)
                 {
-                    foreach (string list in readerList)
+                    foreach (string reader in readerList)
                     {
                         //filter BCR200DTP only two reader
-                        if (list.Contains("BCR200DTP") && list.Contains("CT01 2"))
+                        if (reader.Contains("BCR200DTP") && reader.Contains("CT01 2"))
                         {
-                            readerName = list;
+                            readerName = reader;
                         }
                     }
                 }
 
-                if (SDK_read_of_Seprate_Siemens_Category)
+                if (isSCR18U)
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_DEVICE_NO_BIOMETRIC);
                 }
@@ -103,8 +103,8 @@ namespace MyKadNetSDK
                 }
 
                 //Detect Card
-                returnCode = Declaration.CardDetect(ref removePTS);
-                if (returnCode != 0 || (removePTS == 3) || (removePTS == 0))
+                returnCode = Declaration.CardDetect(ref iStatus);
+                if (returnCode != 0 || (iStatus == 3) || (iStatus == 0))
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_CARD_DETECTION_FAIL);
                 }
@@ -116,7 +116,7 @@ namespace MyKadNetSDK
                     throw new Declaration.BusinessException(ErrorCode.SDK_CARD_CONNECTION_FAIL);
                 }
 
-                if (SDK_read_of_Combie_Category)
+                if (isBioReader)
                 {
                     //Select Speed on BIO1
                     returnCode = Declaration.SelectPTS(19);
@@ -142,17 +142,15 @@ namespace MyKadNetSDK
                     throw new Declaration.BusinessException(ErrorCode.SDK_READ_NEW_IC_FAIL);
                 }
 
-                string s_holdReadInfo = holdReadInfo.JPN_IDNum;
-
-                if (s_holdReadInfo == System.Text.Encoding.ASCII.GetString(JPN_IDNum))
+                if (holdReadInfo.JPN_IDNum == Encoding.ASCII.GetString(JPN_IDNum))
                 {
                     byte[] tempVeriLeftFinger = new byte[598];
                     byte[] tempVeriRightFinger = new byte[598];
 
                     returnCode = Declaration.JPN_Thumb1(tempVeriLeftFinger);
-                    int tempericode = Declaration.JPN_Thumb2(tempVeriRightFinger);
+                    int thumb2 = Declaration.JPN_Thumb2(tempVeriRightFinger);
 
-                    if ((returnCode != 0) && (tempericode != 0))
+                    if ((returnCode != 0) && (thumb2 != 0))
                     {
                         throw new Declaration.BusinessException(ErrorCode.SDK_READ_THUMBPRINT_FAIL);
                     }
@@ -209,7 +207,7 @@ namespace MyKadNetSDK
             //ErrorCode return
             int SDK_Error_Code = ErrorCode.SDK_SUCCESS;
 
-            int removePTS = 0;
+            int iStatus = 0;
             int returnCode = 0;
             try
             {
@@ -228,54 +226,54 @@ namespace MyKadNetSDK
                     throw new Declaration.BusinessException(ErrorCode.SDK_NO_READER_FOUND);
                 }
 
-                bool SDK_read_className = false;
-                bool SDK_read_of_Combie_Category = false;
-                bool SDK_read_of_Seprate_Siemens_Category = false;
+                bool isIris = false;
+                bool isBioReader = false;
+                bool isSCR18U = false;
 
-                foreach (string list in readerList)
+                foreach (string reader in readerList)
                 {
-                    if (list.Contains("BCR200DTP"))
-                        SDK_read_of_Combie_Category = true;
-                    if (list.Contains("SCR18U"))
-                        SDK_read_of_Seprate_Siemens_Category = true;
+                    if (reader.Contains("BCR200DTP"))
+                        isBioReader = true;
+                    if (reader.Contains("SCR18U"))
+                        isSCR18U = true;
 
                     //check available list have IRIS device or not
-                    if (list.Contains("IRIS"))
-                        SDK_read_className = true;
+                    if (reader.Contains("IRIS"))
+                        isIris = true;
                 }
 
                 //No biometric available throw error message
-                if (!SDK_read_className)
+                if (!isIris)
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_MANUFACTURER_NOT_SUPPORTED);
                 }
 
                 //Contain both different type biometric device in list throw error message
-                if (SDK_read_of_Combie_Category && SDK_read_of_Seprate_Siemens_Category)
+                if (isBioReader && isSCR18U)
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_MULTIPLE_TYPE_DEVICE);
                 }
 
                 //Device not supported
-                if (!SDK_read_of_Combie_Category && !SDK_read_of_Seprate_Siemens_Category)
+                if (!isBioReader && !isSCR18U)
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_DEVICE_NOT_SUPPORTED);
                 }
 
                 string readerName = "";
-                if (SDK_read_of_Combie_Category)
+                if (isBioReader)
                 {
-                    foreach (string list in readerList)
+                    foreach (string reader in readerList)
                     {
                         //filter BCR200DTP only two reader
-                        if (list.Contains("BCR200DTP") && list.Contains("CT01 2"))
+                        if (reader.Contains("BCR200DTP") && reader.Contains("CT01 2"))
                         {
-                            readerName = list;
+                            readerName = reader;
                         }
                     }
                 }
 
-                if (SDK_read_of_Seprate_Siemens_Category)
+                if (isSCR18U)
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_DEVICE_NO_BIOMETRIC);
                 }
@@ -295,8 +293,8 @@ namespace MyKadNetSDK
                 }
 
                 //Detect Card
-                returnCode = Declaration.CardDetect(ref removePTS);
-                if (returnCode != 0 || (removePTS == 3) || (removePTS == 0))
+                returnCode = Declaration.CardDetect(ref iStatus);
+                if (returnCode != 0 || (iStatus == 3) || (iStatus == 0))
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_CARD_DETECTION_FAIL);
                 }
@@ -308,7 +306,7 @@ namespace MyKadNetSDK
                     throw new Declaration.BusinessException(ErrorCode.SDK_CARD_CONNECTION_FAIL);
                 }
 
-                if (SDK_read_of_Combie_Category)
+                if (isBioReader)
                 {
                     //Select Speed on BIO1
                     returnCode = Declaration.SelectPTS(19);
@@ -334,16 +332,14 @@ namespace MyKadNetSDK
                     throw new Declaration.BusinessException(ErrorCode.SDK_READ_NEW_IC_FAIL);
                 }
 
-                string s_holdReadInfo = holdReadInfo.JPN_IDNum;
-
-                if (s_holdReadInfo == System.Text.Encoding.ASCII.GetString(JPN_IDNum))
+                if (holdReadInfo.JPN_IDNum == Encoding.ASCII.GetString(JPN_IDNum))
                 {
                     byte[] tempVeriLeftFinger = new byte[598];
                     byte[] tempVeriRightFinger = new byte[598];
 
-                    int tempericode = Declaration.JPN_Thumb2(tempVeriRightFinger);
+                    int thumb2 = Declaration.JPN_Thumb2(tempVeriRightFinger);
 
-                    if (tempericode != 0)
+                    if (thumb2 != 0)
                     {
                         throw new Declaration.BusinessException(ErrorCode.SDK_READ_THUMBPRINT_FAIL);
                     }
@@ -385,7 +381,7 @@ namespace MyKadNetSDK
             //ErrorCode return
             int SDK_Error_Code = ErrorCode.SDK_SUCCESS;
 
-            int removePTS = 0;
+            int iStatus = 0;
             int returnCode = 0;
             try
             {
@@ -404,54 +400,54 @@ namespace MyKadNetSDK
                     throw new Declaration.BusinessException(ErrorCode.SDK_NO_READER_FOUND);
                 }
 
-                bool SDK_read_className = false;
-                bool SDK_read_of_Combie_Category = false;
-                bool SDK_read_of_Seprate_Siemens_Category = false;
+                bool isIris = false;
+                bool isBioReader = false;
+                bool isSCR18U = false;
 
-                foreach (string list in readerList)
+                foreach (string reader in readerList)
                 {
-                    if (list.Contains("BCR200DTP"))
-                        SDK_read_of_Combie_Category = true;
-                    if (list.Contains("SCR18U"))
-                        SDK_read_of_Seprate_Siemens_Category = true;
+                    if (reader.Contains("BCR200DTP"))
+                        isBioReader = true;
+                    if (reader.Contains("SCR18U"))
+                        isSCR18U = true;
 
                     //check available list have IRIS device or not
-                    if (list.Contains("IRIS"))
-                        SDK_read_className = true;
+                    if (reader.Contains("IRIS"))
+                        isIris = true;
                 }
 
                 //No biometric available throw error message
-                if (!SDK_read_className)
+                if (!isIris)
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_MANUFACTURER_NOT_SUPPORTED);
                 }
 
                 //Contain both different type biometric device in list throw error message
-                if (SDK_read_of_Combie_Category && SDK_read_of_Seprate_Siemens_Category)
+                if (isBioReader && isSCR18U)
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_MULTIPLE_TYPE_DEVICE);
                 }
 
                 //Device not supported
-                if (!SDK_read_of_Combie_Category && !SDK_read_of_Seprate_Siemens_Category)
+                if (!isBioReader && !isSCR18U)
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_DEVICE_NOT_SUPPORTED);
                 }
 
                 string readerName = "";
-                if (SDK_read_of_Combie_Category)
+                if (isBioReader)
                 {
-                    foreach (string list in readerList)
+                    foreach (string reader in readerList)
                     {
                         //filter BCR200DTP only two reader
-                        if (list.Contains("BCR200DTP") && list.Contains("CT01 2"))
+                        if (reader.Contains("BCR200DTP") && reader.Contains("CT01 2"))
                         {
-                            readerName = list;
+                            readerName = reader;
                         }
                     }
                 }
 
-                if (SDK_read_of_Seprate_Siemens_Category)
+                if (isSCR18U)
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_DEVICE_NO_BIOMETRIC);
                 }
@@ -471,8 +467,8 @@ namespace MyKadNetSDK
                 }
 
                 //Detect Card
-                returnCode = Declaration.CardDetect(ref removePTS);
-                if (returnCode != 0 || (removePTS == 3) || (removePTS == 0))
+                returnCode = Declaration.CardDetect(ref iStatus);
+                if (returnCode != 0 || (iStatus == 3) || (iStatus == 0))
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_CARD_DETECTION_FAIL);
                 }
@@ -484,7 +480,7 @@ namespace MyKadNetSDK
                     throw new Declaration.BusinessException(ErrorCode.SDK_CARD_CONNECTION_FAIL);
                 }
 
-                if (SDK_read_of_Combie_Category)
+                if (isBioReader)
                 {
                     //Select Speed on BIO1
                     returnCode = Declaration.SelectPTS(19);
@@ -510,9 +506,7 @@ namespace MyKadNetSDK
                     throw new Declaration.BusinessException(ErrorCode.SDK_READ_NEW_IC_FAIL);
                 }
 
-                string s_holdReadInfo = holdReadInfo.JPN_IDNum;
-
-                if (s_holdReadInfo == System.Text.Encoding.ASCII.GetString(JPN_IDNum))
+                if (holdReadInfo.JPN_IDNum == Encoding.ASCII.GetString(JPN_IDNum))
                 {
                     byte[] tempVeriLeftFinger = new byte[598];
                     byte[] tempVeriRightFinger = new byte[598];
@@ -564,16 +558,16 @@ namespace MyKadNetSDK
         private static int VerifyFinger(byte[] LeftFinger, byte[] RightFinger, string VerifiedFingerPath)
         {
             int result;
-            MainDialog login = new MainDialog();
+            MainDialog dialog = new MainDialog();
 
-            login.verify = true;
-            login.tempLFinger = LeftFinger;
-            login.tempRFinger = RightFinger;
-            login.BMPpath = VerifiedFingerPath;
+            dialog.verify = true;
+            dialog.tempLFinger = LeftFinger;
+            dialog.tempRFinger = RightFinger;
+            dialog.BMPpath = VerifiedFingerPath;
 
-            login.ShowDialog();
+            dialog.ShowDialog();
 
-            result = login.result;
+            result = dialog.result;
 
             return result;
         }
@@ -581,15 +575,10 @@ namespace MyKadNetSDK
         private static void EnumerateReaders()
         {
             int hContext = 0, retCode;
-            string szReaderList = string.Empty;
             uint readerLen = 0;
 
-            byte[] ReaderList = new byte[152];
-            StringBuilder readers = new StringBuilder();
-            char[] rirder_to_char_array = new char[500];
-
-            string find_reader = null;
-            string[] getStr = new string[50];
+            string strReader = null;
+            string[] readers;
 
             try
             {
@@ -602,18 +591,18 @@ namespace MyKadNetSDK
 
                     if (retCode == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
                     {
-                        byte[] szReaderList2 = new byte[readerLen];
-                        retCode = DeclareWinSCard.SCardListReaders(hContext, null, szReaderList2, out readerLen);
+                        byte[] szReaderList = new byte[readerLen];
+                        retCode = DeclareWinSCard.SCardListReaders(hContext, null, szReaderList, out readerLen);
 
                         if (retCode == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
                         {
                             for (int i = 0; i < readerLen; ++i)
-                                find_reader = find_reader + Convert.ToChar(szReaderList2[i]);
+                                strReader = strReader + Convert.ToChar(szReaderList[i]);
 
-                            getStr = find_reader.Split('\0');
+                            readers = strReader.Split('\0');
 
-                            for (int i = 0; i < getStr.Length; ++i)
-                                readerList.Add(getStr[i]);
+                            for (int i = 0; i < readers.Length; ++i)
+                                readerList.Add(readers[i]);
                         }
                     }
                     DeclareWinSCard.SCardReleaseContext(hContext);
