@@ -303,10 +303,8 @@ namespace MyKadNetSDK
         public int Read_JPN(ref MyKadJPNInfo myKad)
         {
             int intErrCode = ErrorCode.SDK_SUCCESS;
-            StringBuilder sbErrMsg = new StringBuilder();
 
-            byte[] inArgs = new byte[4000];
-            byte[] tmp;
+            byte[] inArgs;
             int iStatus = 0;
             int rc = 0;
             try
@@ -426,7 +424,7 @@ namespace MyKadNetSDK
                 {
                     throw new Declaration.BusinessException(ErrorCode.SDK_READ_ORIGINAL_NAME_FAIL);
                 }
-                myKad.JPN_OrgName = Encoding.ASCII.GetString(inArgs); ;
+                myKad.JPN_OrgName = Encoding.ASCII.GetString(inArgs);
 
                 inArgs = new byte[80];
                 rc = Declaration.JPN_GMPCName(inArgs);
@@ -479,8 +477,7 @@ namespace MyKadNetSDK
                 try
                 {
                     strBirthDate = string.Empty;
-                    tmp = inArgs;
-                    foreach (byte b in tmp)
+                    foreach (byte b in inArgs)
                     {
                         strBirthDate += b.ToString("X2");
                     }
@@ -509,8 +506,7 @@ namespace MyKadNetSDK
                 try
                 {
                     strDateIssued = string.Empty;
-                    tmp = inArgs;
-                    foreach (byte b in tmp)
+                    foreach (byte b in inArgs)
                     {
                         strDateIssued += b.ToString("X2");
                     }
@@ -603,8 +599,7 @@ namespace MyKadNetSDK
                 try
                 {
                     strGreenCardExpiry = string.Empty;
-                    tmp = inArgs;
-                    foreach (byte b in tmp)
+                    foreach (byte b in inArgs)
                     {
                         strGreenCardExpiry += b.ToString("X2");
                     }
@@ -688,8 +683,7 @@ namespace MyKadNetSDK
                     throw new Declaration.BusinessException(ErrorCode.SDK_READ_POSTCODE_FAIL);
                 }
                 string strPostcode = "";
-                tmp = inArgs;
-                foreach (byte b in tmp)
+                foreach (byte b in inArgs)
                 {
                     strPostcode += b.ToString("X2");
                 }
@@ -729,8 +723,7 @@ namespace MyKadNetSDK
                 try
                 {
                     strRegDate = string.Empty;
-                    tmp = inArgs;
-                    foreach (byte b in tmp)
+                    foreach (byte b in inArgs)
                     {
                         strRegDate += b.ToString("X2");
                     }
@@ -744,7 +737,6 @@ namespace MyKadNetSDK
             catch (Declaration.BusinessException ex)
             {
                 intErrCode = ex.errCode;
-                string msg = ex.Message;
             }
             catch (Exception ex)
             {
@@ -769,13 +761,9 @@ namespace MyKadNetSDK
         private static void EnumerateReaders()
         {
             int context = 0;
-            string readerGroups = string.Empty;
             uint nrOfBytes = 0;
-            byte[] readersArray = new byte[152];
-            StringBuilder readerBuilder = new StringBuilder();
-            char[] readersChar = new char[500];
             string strReader = null;
-            string[] readers = new string[50];
+            string[] readers;
 
             try
             {

@@ -27,16 +27,11 @@ namespace MyKadNetSDK
         public static void EnumerateReaders()
         {
             Debug.WriteLine("EnumerateReaders()");
-            int hContext = 0, neededLength = 0, retCode;
-            string szReaderList = string.Empty;
+            int hContext = 0, retCode;
             uint readerLen = 0;
 
-            byte[] ReaderList = new byte[152];
-            StringBuilder readers = new StringBuilder();
-            char[] rirder_to_char_array = new char[500];
-
-            string find_reader = null;
-            string[] getStr = new string[50];
+            string strReader = null;
+            string[] readers;
 
             try
             {
@@ -49,18 +44,18 @@ namespace MyKadNetSDK
 
                     if (retCode == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
                     {
-                        byte[] szReaderList2 = new byte[readerLen];
-                        retCode = DeclareWinSCard.SCardListReadersA(hContext, null, szReaderList2, out readerLen);
+                        byte[] szReaderList = new byte[readerLen];
+                        retCode = DeclareWinSCard.SCardListReadersA(hContext, null, szReaderList, out readerLen);
 
                         if (retCode == (int)SDK_ReturnCode.ErrorCode.SCARD_S_SUCCESS)
                         {
                             for (int i = 0; i < readerLen; ++i)
-                                find_reader = find_reader + Convert.ToChar(szReaderList2[i]);
+                                strReader = strReader + Convert.ToChar(szReaderList[i]);
 
-                            getStr = find_reader.Split('\0');
+                            readers = strReader.Split('\0');
 
-                            for (int i = 0; i < getStr.Length; ++i)
-                                readerList.Add(getStr[i]);
+                            for (int i = 0; i < readers.Length; ++i)
+                                readerList.Add(readers[i]);
                         }
                     }
                     Debug.WriteLine("Available readers are List ");
