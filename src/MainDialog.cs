@@ -250,7 +250,7 @@ namespace MyKadNetSDK
                     iReturn = Declaration.CBM_Init();
 
                     Declaration.CBM_RdrName[] RdrName = new Declaration.CBM_RdrName[100];
-                    iReturn = (Declaration.CBM_Enumerate(RdrName));
+                    iReturn = Declaration.CBM_Enumerate(RdrName);
                     int index = 0;
                     byte[] RName = new byte[RdrName[0].cRdrName.Length];
                     foreach (char rname in RdrName[0].cRdrName)
@@ -261,7 +261,7 @@ namespace MyKadNetSDK
                     iReturn = Declaration.CBM_OpenReader(0x00000100, RName);
                     if (iReturn != 0)
                     {
-                        throw new Declaration.BusinessException(44);
+                        throw new Declaration.BusinessException(ErrorCode.SDK_OPEN_BIOMETRIC_FAIL);
                     }
                     Declaration.CBM_Property prop = new Declaration.CBM_Property();
 
@@ -270,7 +270,7 @@ namespace MyKadNetSDK
                     iReturn = Declaration.CBM_SetProperty(ref prop);
                     if (iReturn != 0)
                     {
-                        throw new Declaration.BusinessException(45);
+                        throw new Declaration.BusinessException(ErrorCode.SDK_SET_PROPERTY_FAIL);
                     }
 
                     Declaration.CBM_DlgItem dlgitem = new Declaration.CBM_DlgItem();
@@ -284,7 +284,7 @@ namespace MyKadNetSDK
                     iReturn = Declaration.CBM_SetDialog(ref dlgitem);
                     if (iReturn != 0)
                     {
-                        throw new Declaration.BusinessException(46);
+                        throw new Declaration.BusinessException(ErrorCode.SDK_SET_DIALOG_FAIL);
                     }
 
                     byte[] pThumbTmp = new byte[512];
@@ -338,7 +338,7 @@ namespace MyKadNetSDK
             });
         }
 
-        private void startCapture()
+        private void SaveCapturedImage()
         {
             byte[] pThumbTmp = new byte[200000];
             int iSize = 0;
@@ -346,7 +346,7 @@ namespace MyKadNetSDK
             iReturn = Declaration.CBM_MorphoGetBMPImage(pThumbTmp, ref iSize);
             if (iReturn != 0)
             {
-                throw new Declaration.BusinessException(47);
+                throw new Declaration.BusinessException(ErrorCode.SDK_GET_BMP_FAIL);
             }
             WriteImageFile(pThumbTmp);
         }
@@ -357,14 +357,13 @@ namespace MyKadNetSDK
             {
 
                 result = 0;
-                string resLine = "";
                 int iReturn;
                 try
                 {
                     iReturn = Declaration.CBM_Init();
 
                     Declaration.CBM_RdrName[] RdrName = new Declaration.CBM_RdrName[100];
-                    iReturn = (Declaration.CBM_Enumerate(RdrName));
+                    iReturn = Declaration.CBM_Enumerate(RdrName);
                     int index = 0;
                     byte[] RName = new byte[RdrName[0].cRdrName.Length];
                     foreach (char rname in RdrName[0].cRdrName)
@@ -376,7 +375,7 @@ namespace MyKadNetSDK
                     iReturn = Declaration.CBM_OpenReader(0x00000100, RName);
                     if (iReturn != 0)
                     {
-                        throw new Declaration.BusinessException(44);
+                        throw new Declaration.BusinessException(ErrorCode.SDK_OPEN_BIOMETRIC_FAIL);
                     }
                     Declaration.CBM_Property prop = new Declaration.CBM_Property();
 
@@ -385,7 +384,7 @@ namespace MyKadNetSDK
                     iReturn = Declaration.CBM_SetProperty(ref prop);
                     if (iReturn != 0)
                     {
-                        throw new Declaration.BusinessException(45);
+                        throw new Declaration.BusinessException(ErrorCode.SDK_SET_PROPERTY_FAIL);
                     }
 
                     Declaration.CBM_DlgItem dlgitem = new Declaration.CBM_DlgItem();
@@ -399,7 +398,7 @@ namespace MyKadNetSDK
                     iReturn = Declaration.CBM_SetDialog(ref dlgitem);
                     if (iReturn != 0)
                     {
-                        throw new Declaration.BusinessException(46);
+                        throw new Declaration.BusinessException(ErrorCode.SDK_SET_DIALOG_FAIL);
                     }
 
                     // Capture on a thread of its own, so that tmrLive can cancel it
@@ -409,14 +408,14 @@ namespace MyKadNetSDK
                         Application.DoEvents();
                     if (bioResult == 0)
                     {
-                        result = 0;
+                        result = ErrorCode.SDK_VERIFICATION_SUCCESS;
                     }
                     else
                     {
-                        result = -1;
+                        result = ErrorCode.SDK_VERIFICATION_FAIL;
                     }
 
-                    if (BMPpath.Length > 0) startCapture();
+                    if (BMPpath.Length > 0) SaveCapturedImage();
                     verifying = false;
                     tmrLive.Enabled = false;
                     Declaration.CBM_CloseReader();
@@ -466,7 +465,7 @@ namespace MyKadNetSDK
             catch (Exception)
             {
                 rVal = false;
-                throw new Declaration.BusinessException(47);
+                throw new Declaration.BusinessException(ErrorCode.SDK_GET_BMP_FAIL);
 
             }
             return rVal;
@@ -479,9 +478,8 @@ namespace MyKadNetSDK
 
             try
             {
-                string filename = BINpath;
                 // Create the file. 
-                FileStream fs = File.Create(filename);
+                FileStream fs = File.Create(BINpath);
                 BinaryWriter bw = new BinaryWriter(fs);
 
                 bw.Write(bindata);
